@@ -1,5 +1,3 @@
-using BRAVANIA.Plugin.Abstractions.Detection;
-
 namespace BRAVANIA.Plugin.SDK;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Autofac;
-using BRAVANIA.Plugin.Abstractions.Detection;
 
 namespace BRAVANIA.Plugin.SDK;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -238,6 +239,31 @@ public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
 
             ctx.AddSource($"{classInfo.ClassName}.Hardware.g.cs", sb.ToString());
         }
+    }
+
+    /// <summary>排序键：通道号 / 轴号（第一个位置参数按整数解析）；没有的排在最后。</summary>
+    private static int GetSortKey(HwPropertyInfo p)
+    {
+        var positional = p.Arguments.Positional;
+        return positional.Length > 0
+            && int.TryParse(positional[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out var channel)
+            ? channel
+            : int.MaxValue;
+    }
+
+    /// <summary>
+    /// 产出 partial 属性实现：属性名作 Key 字面量，放在记录要求的位置（TcpDef 在首位，其余在通道号 / 轴号之后），
+    /// 其后是其余位置参数，最后把 <c>X = v</c> 转为命名参数 <c>X: v</c>。
+    /// </summary>
+    private static void EmitPropertyImpl(StringBuilder sb, HwPropertyInfo p)
+    {
+        var args = new List<string>(p.Arguments.Positional);
+        args.Insert(p.AttributeName == "Tcp" ? 0 : Math.Min(1, args.Count), "\"" + p.PropertyName + "\"");
+        foreach (var named in p.Arguments.Named.OrderBy(static n => n.Key, StringComparer.Ordinal))
+            args.Add(named.Key + ": " + named.Value);
+
+        sb.Append("    public partial ").Append(AttributeMap[p.AttributeName].ClassName).Append(' ')
+          .Append(p.PropertyName).Append(" => new(").Append(string.Join(", ", args)).AppendLine(");");
     }
 
     /// <summary>判断符号是否继承自指定 FQN（遍历基类链；自身不算）。</summary>

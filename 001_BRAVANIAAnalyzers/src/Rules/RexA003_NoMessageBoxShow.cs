@@ -29,6 +29,13 @@ public sealed class RexA003_NoMessageBoxShow : DiagnosticAnalyzer
 
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics => ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeInvocation, SyntaxKind.InvocationExpression);
+    }
+
     /// <summary>
     /// The check runs cheapest first: syntax shape, then receiver text, then semantic confirmation,
     /// then the allow comment.

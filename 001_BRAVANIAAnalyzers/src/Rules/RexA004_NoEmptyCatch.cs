@@ -29,6 +29,13 @@ public sealed class RexA004_NoEmptyCatch : DiagnosticAnalyzer
 
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics => ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeCatch, SyntaxKind.CatchClause);
+    }
+
     /// <summary>
     /// Reports a catch whose block has no statements and no comment between its braces.
     /// </summary>

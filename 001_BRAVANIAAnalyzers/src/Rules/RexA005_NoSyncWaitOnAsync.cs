@@ -44,6 +44,13 @@ public sealed class RexA005_NoSyncWaitOnAsync : DiagnosticAnalyzer
 
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics => ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeMember, SyntaxKind.SimpleMemberAccessExpression);
+    }
+
     /// <summary>
     /// Fires on every member access. Only the names GetResult, Result and Wait go on to the checks.
     /// </summary>

@@ -38,6 +38,13 @@ public sealed class RexA010_NoHardcodedPath : DiagnosticAnalyzer
 
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics => ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeStringLiteral, SyntaxKind.StringLiteralExpression);
+    }
+
     /// <summary>匹配以任意字母 + ":" 开头、第二位是反斜杠/正斜杠 的路径。
     /// UNC \\\\server 与相对路径不会命中。</summary>
     private static readonly Regex PathPattern = new Regex(

@@ -47,6 +47,13 @@ public sealed class RexA011_NoBareCatch : DiagnosticAnalyzer
 
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics => ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeCatch, SyntaxKind.CatchClause);
+    }
+
     /// <summary>
     /// Suppression checks are applied in order: filter, throw, allow comment. Any one of them
     /// silences the diagnostic.

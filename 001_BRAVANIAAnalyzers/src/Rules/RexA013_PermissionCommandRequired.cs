@@ -61,6 +61,13 @@ public sealed class RexA013_PermissionCommandRequired : DiagnosticAnalyzer
 
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics { get; } = ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeMethod, SyntaxKind.MethodDeclaration);
+    }
+
     private const string RelayCommandFullName = "CommunityToolkit.Mvvm.Input.RelayCommandAttribute";
     private const string PermissionCommandFullName = "BRAVANIA.Core.Security.PermissionCommandAttribute";
     private const string NoPermissionFullName = "BRAVANIA.Core.Security.NoPermissionAttribute";

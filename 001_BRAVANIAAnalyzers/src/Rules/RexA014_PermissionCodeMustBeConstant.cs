@@ -48,6 +48,13 @@ public sealed partial class RexA014_PermissionCodeMustBeConstant : DiagnosticAna
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics { get; }
         = ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeAttribute, SyntaxKind.Attribute);
+    }
+
     /// <summary>
     /// Only the first positional argument, or one passed by name as permissionCode, is checked.
     /// Later arguments and property-style settings are never inspected.

@@ -32,6 +32,13 @@ public sealed partial class RexA015_NoSyncWaitInSecondApprovalCommand : Diagnost
     public override ImmutableArray<DiagnosticDescriptor> SupportedDiagnostics { get; }
         = ImmutableArray.Create(Rule);
 
+    public override void Initialize(AnalysisContext context)
+    {
+        context.ConfigureGeneratedCodeAnalysis(GeneratedCodeAnalysisFlags.None);
+        context.EnableConcurrentExecution();
+        context.RegisterSyntaxNodeAction(AnalyzeMethod, SyntaxKind.MethodDeclaration);
+    }
+
     /// <summary>
     /// Reports every blocking wait inside a method whose [PermissionCommand] sets
     /// RequireSecondApproval to a constant true. Each occurrence is reported separately, at the

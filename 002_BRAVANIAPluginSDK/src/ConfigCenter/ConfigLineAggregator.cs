@@ -7,7 +7,7 @@ public static class ConfigLineAggregator
 {
     /// <summary>
     /// Issues take precedence: a single HasIssues step makes the whole line HasIssues. Configured
-    /// requires every step configured, and an empty collection reports Empty.
+    /// requires every step configured, and an empty collection reports NotConfigured.
     /// </summary>
     public static ConfigLineProgress Aggregate(IReadOnlyCollection<ConfigStepStatusResult> steps)
     {
@@ -22,7 +22,7 @@ public static class ConfigLineAggregator
             ? ConfigReadiness.HasIssues
             : total > 0 && configured == total
                 ? ConfigReadiness.Configured
-                : ConfigReadiness.Empty;
+                : ConfigReadiness.NotConfigured;
 
         return new ConfigLineProgress(total, configured, empty, issues, overall);
     }
