@@ -30,8 +30,8 @@ public readonly record struct ResourceRef(ResourceKind Kind, Guid Id)
         var separator = text?.IndexOf(':') ?? -1;
         if (separator < 0
             || !Enum.TryParse(text![..separator], out ResourceKind kind)
-            || kind.ToString() != text[..separator]
-            || !Guid.TryParseExact(text[(separator + 1)..], "D", out var id))
+            || !Guid.TryParse(text[(separator + 1)..], out var id)
+            || new ResourceRef(kind, id).ToString() != text)
         {
             return false;
         }

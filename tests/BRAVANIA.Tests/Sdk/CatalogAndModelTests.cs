@@ -24,7 +24,7 @@ public class CatalogAndModelTests
 
         map.AxisRef = new ResourceRef(ResourceKind.Axis, Guid.Empty);
         Assert.Equal(string.Empty, map.AxisRefText);
-        foreach (var text in new[] { "", "axis:6f9619ff-8b86-d011-b42d-00c04fc964ff", "4:6f9619ff-8b86-d011-b42d-00c04fc964ff", "Axis:{6f9619ff-8b86-d011-b42d-00c04fc964ff}", "Axis" })
+        foreach (var text in new[] { "", "axis:6f9619ff-8b86-d011-b42d-00c04fc964ff", "4:6f9619ff-8b86-d011-b42d-00c04fc964ff", "Axis:{6f9619ff-8b86-d011-b42d-00c04fc964ff}", "Axis:6F9619FF-8B86-D011-B42D-00C04FC964FF", "Axis" })
         {
             map.AxisRefText = text;
             Assert.Null(map.AxisRef);
