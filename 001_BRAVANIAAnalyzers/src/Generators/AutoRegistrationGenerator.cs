@@ -40,7 +40,7 @@ public sealed class AutoRegistrationGenerator : IIncrementalGenerator
             // 同一模块的多个 partial 声明只生成一次
             foreach (var module in pair.Left.Distinct())
             {
-                ctx.AddSource($"{module!.ClassName}.AutoRegistration.g.cs", RegistrationEmitter.Emit(module, pair.Right));
+                ctx.AddSource($"{module!.Namespace}.{module.ClassName}.AutoRegistration.g.cs".TrimStart('.'), RegistrationEmitter.Emit(module, pair.Right));
             }
         });
     }

@@ -237,7 +237,8 @@ public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
             sb.AppendLine("    }");
             sb.AppendLine("}");
 
-            ctx.AddSource($"{classInfo.ClassName}.Hardware.g.cs", sb.ToString());
+            // 文件名带命名空间：不同命名空间的同名类各得一份
+            ctx.AddSource($"{classInfo.Namespace}.{classInfo.ClassName}.Hardware.g.cs".TrimStart('.'), sb.ToString());
         }
     }
 

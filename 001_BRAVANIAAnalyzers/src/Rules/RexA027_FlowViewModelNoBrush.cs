@@ -117,20 +117,21 @@ public sealed class RexA027_FlowViewModelNoBrush : DiagnosticAnalyzer
 
     private static bool IsInTargetNamespace(SyntaxNode node)
     {
-        // The innermost namespace declaration decides; with nested blocks only the innermost name
-        // text is compared, not the full combined name.
+        // Nested namespace declarations are joined, outermost first, so a block namespace nested
+        // inside the target counts as one of its sub-namespaces.
+        var name = string.Empty;
         for (var cur = node; cur is not null; cur = cur.Parent!)
         {
             if (cur is NamespaceDeclarationSyntax ns)
             {
-                return MatchesTarget(ns.Name.ToString());
+                name = "." + ns.Name + name;
             }
             if (cur is FileScopedNamespaceDeclarationSyntax fsns)
             {
-                return MatchesTarget(fsns.Name.ToString());
+                name = "." + fsns.Name + name;
             }
         }
-        return false;
+        return MatchesTarget(name.TrimStart('.'));
     }
 
     private static bool MatchesTarget(string nsText) =>

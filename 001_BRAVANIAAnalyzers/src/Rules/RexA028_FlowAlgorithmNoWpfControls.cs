@@ -94,20 +94,21 @@ public sealed class RexA028_FlowAlgorithmNoWpfControls : DiagnosticAnalyzer
 
     private static bool IsInTargetNamespace(SyntaxNode node)
     {
-        // The innermost enclosing namespace declaration alone decides whether the file is in
-        // scope.
+        // Nested namespace declarations are joined, outermost first, so a block namespace nested
+        // inside the target counts as one of its sub-namespaces.
+        var name = string.Empty;
         for (var cur = node; cur is not null; cur = cur.Parent!)
         {
             if (cur is NamespaceDeclarationSyntax ns)
             {
-                return MatchesTarget(ns.Name.ToString());
+                name = "." + ns.Name + name;
             }
             if (cur is FileScopedNamespaceDeclarationSyntax fsns)
             {
-                return MatchesTarget(fsns.Name.ToString());
+                name = "." + fsns.Name + name;
             }
         }
-        return false;
+        return MatchesTarget(name.TrimStart('.'));
     }
 
     private static bool MatchesTarget(string nsText) =>

@@ -2,6 +2,9 @@ using Autofac;
 using Autofac.Core;
 using BRAVANIA.Analyzers.Generators;
 using BRAVANIA.Plugin.SDK.Hardware;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Microsoft.CodeAnalysis.Text;
 
 namespace BRAVANIA.Tests.Analyzers;
 
@@ -44,6 +47,14 @@ public class GeneratorTests
         Assert.Equal(new TcpDef("Plc", "127.0.0.1:502", "PLC"), Assert.Single(machine.Tcps));
         Assert.Equal("EStop", type.GetNestedType("Keys")!.GetNestedType("Di")!.GetField("EStop")!.GetRawConstantValue());
         Assert.Equal("AxisZ", type.GetNestedType("Keys")!.GetNestedType("Axis")!.GetField("AxisZ")!.GetRawConstantValue());
+
+        // 不同命名空间下的同名定义类各自生成
+        var (twins, _) = Roslyn.Generate(new HardwareKeysGenerator(), """
+            using BRAVANIA.Plugin.SDK.Hardware;
+            namespace A { public partial class Machine : MachineHardwareDefinition { public override string MachineId => "A"; [Di(1, "a")] public partial DiDef In { get; } } }
+            namespace B { public partial class Machine : MachineHardwareDefinition { public override string MachineId => "B"; [Di(2, "b")] public partial DiDef In { get; } } }
+            """);
+        Assert.Equal(2, ((MachineHardwareDefinition)Activator.CreateInstance(twins.GetType("B.Machine")!)!).DiChannel("In"));
     }
 
     [Fact]
@@ -90,5 +101,28 @@ public class GeneratorTests
         Assert.NotSame(container.Resolve(bar), container.Resolve(bar));
         Assert.False(container.IsRegistered(assembly.GetType("Demo.Foo")!));
         Assert.Equal(true, assembly.GetType("Demo.DemoModule")!.GetField("ManualCalled")!.GetValue(null));
+    }
+
+    [Fact]
+    public void AutoRegistrationGenerator_SameNamedModulesInTwoNamespaces_AndRegeneratesWhenOnlyTheLifetimeChanges()
+    {
+        var compilation = Roslyn.Compile("""
+            using BRAVANIA.Core.Abstractions;
+            using BRAVANIA.Plugin.SDK;
+            using BRAVANIA.Plugin.SDK.Registration;
+
+            [AutoRegister, Transient] public sealed class Bar { }
+            namespace A { public sealed partial class Module : PluginEntryBase { public override PluginMetadata Metadata { get; } = new(); } }
+            namespace B { public sealed partial class Module : PluginEntryBase { public override PluginMetadata Metadata { get; } = new(); } }
+            """);
+        GeneratorDriver driver = CSharpGeneratorDriver.Create([new AutoRegistrationGenerator().AsSourceGenerator()], parseOptions: Roslyn.ParseOptions);
+        driver = driver.RunGenerators(compilation);
+        Assert.Equal(2, driver.GetRunResult().GeneratedTrees.Length);
+        Assert.Contains(".InstancePerDependency();", driver.GetRunResult().GeneratedTrees[0].ToString());
+
+        var tree = compilation.SyntaxTrees.Single();
+        var singleton = tree.WithChangedText(SourceText.From(tree.ToString().Replace("Transient]", "Singleton]")));
+        driver = driver.RunGenerators(compilation.ReplaceSyntaxTree(tree, singleton));
+        Assert.All(driver.GetRunResult().GeneratedTrees, generated => Assert.Contains(".SingleInstance();", generated.ToString()));
     }
 }

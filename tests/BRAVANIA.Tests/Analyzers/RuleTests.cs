@@ -225,13 +225,18 @@ public class RuleTests
                     private LinearGradientBrush? _gradient;
                     public string FillKey { get; set; } = "";
                 }
+                namespace Styles
+                {
+                    class StyleViewModel { public Brush? Stroke { get; set; } }
+                }
             }
             namespace Plugin.Flow.Editor.Wpf.ViewModelsX
             {
                 class Other { public System.Windows.Media.Brush? Fill { get; set; } }
             }
             """);
-        Assert.Equal(["public Brush Fill { get; set; } = null!;", "private LinearGradientBrush? _gradient;"], reports);
+        Assert.Equal(["public Brush Fill { get; set; } = null!;", "private LinearGradientBrush? _gradient;",
+            "class StyleViewModel { public Brush? Stroke { get; set; } }"], reports);
     }
 
     [Fact]
@@ -248,9 +253,13 @@ public class RuleTests
                     public Point Anchor;
                     public Button? Trigger;
                 }
+                namespace Snap
+                {
+                    class Aligner { public Button? Guide; }
+                }
             }
             """);
-        Assert.Equal(["public Button? Trigger;"], reports);
+        Assert.Equal(["public Button? Trigger;", "class Aligner { public Button? Guide; }"], reports);
     }
 
     [Fact]

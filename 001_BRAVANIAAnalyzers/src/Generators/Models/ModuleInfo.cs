@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BRAVANIA.Analyzers.Generators.Models;
 
@@ -23,20 +24,20 @@ internal sealed class ModuleInfo : System.IEquatable<ModuleInfo>
     }
 
     /// <summary>
-    /// Equality checks only name and namespace, so a change to accessibility, partial or sealed
-    /// alone still compares equal to the old value.
+    /// Equality checks every field, so a change to accessibility, partial or sealed alone makes the
+    /// generator emit the module again.
     /// </summary>
     public bool Equals(ModuleInfo other)
     {
         if (other is null) return false;
-        return ClassName == other.ClassName && Namespace == other.Namespace;
+        return ClassName == other.ClassName && Namespace == other.Namespace
+            && Accessibility == other.Accessibility && IsPartial == other.IsPartial && IsSealed == other.IsSealed;
     }
 
     public override bool Equals(object obj) => Equals(obj as ModuleInfo);
 
     /// <summary>
-    /// Hash uses the same two fields as Equals, so instances that compare equal always hash alike;
-    /// the other fields are ignored by both.
+    /// Hash uses name and namespace only, so instances that compare equal always hash alike.
     /// </summary>
     public override int GetHashCode() => (Namespace + "." + ClassName).GetHashCode();
 }
@@ -73,13 +74,16 @@ internal sealed class RegistrationInfo : System.IEquatable<RegistrationInfo>
     }
 
     /// <summary>
-    /// Equality is by fully qualified type name only; changes to interfaces, names, lifetime or
-    /// AsSelf alone compare equal.
+    /// Equality covers the type and everything it is registered with, so a change to interfaces,
+    /// names, lifetime or AsSelf alone makes the generator emit the registrations again.
     /// </summary>
     public bool Equals(RegistrationInfo other)
     {
         if (other is null) return false;
-        return FullyQualifiedTypeName == other.FullyQualifiedTypeName;
+        return FullyQualifiedTypeName == other.FullyQualifiedTypeName
+            && Lifetime == other.Lifetime && RegisterAsSelf == other.RegisterAsSelf
+            && ServiceInterfaces.SequenceEqual(other.ServiceInterfaces)
+            && NamedRegistrations.SequenceEqual(other.NamedRegistrations);
     }
 
     public override bool Equals(object obj) => Equals(obj as RegistrationInfo);
