@@ -184,14 +184,15 @@ public sealed class ComponentDslBuilder
 
         // The keyword-chosen slot must already exist on the component. If it is absent, this
         // returns false and the caller adds a generated slot rather than trying the by-order
-        // fallback.
+        // fallback. An existing slot is bound through AddSlot, so a second point with another
+        // channel raises the same conflict as an explicit slot key.
         HardwareSlotOptions? slot = _component.HardwareSlots.FirstOrDefault(item => string.Equals(item.Key, slotKey, StringComparison.OrdinalIgnoreCase));
         if (slot is null)
         {
             return false;
         }
 
-        slot.BoundValue = channel.ToString(CultureInfo.InvariantCulture);
+        AddSlot(kind, hardwareKey, displayName, channel.ToString(CultureInfo.InvariantCulture), slot.Key);
         return true;
     }
 

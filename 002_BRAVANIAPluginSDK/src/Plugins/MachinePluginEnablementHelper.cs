@@ -132,16 +132,16 @@ public static class MachinePluginEnablementHelper
         if (!File.Exists(modulePath))
             return new PluginEnablementOptions();
 
-        // An unreadable or malformed file is treated as empty and then overwritten by Write,
-        // losing its previous entries.
+        // An unreadable or malformed file raises an error and is not rewritten, so its entries
+        // are kept.
         try
         {
             return JsonSerializer.Deserialize<PluginEnablementOptions>(File.ReadAllText(modulePath), JsonOptions)
                    ?? new PluginEnablementOptions();
         }
-        catch
+        catch (Exception ex)
         {
-            return new PluginEnablementOptions();
+            throw new InvalidOperationException($"无法读取插件启用配置 '{modulePath}'，未改写。", ex);
         }
     }
 

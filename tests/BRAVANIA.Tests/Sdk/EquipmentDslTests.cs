@@ -78,6 +78,8 @@ public class EquipmentDslTests
 
         Assert.Throws<InvalidOperationException>(() => Module(m => m.IoGroup("io", c => c.Di("StartButton", "x").Di("StopButton", "x"))));
         Assert.Throws<InvalidOperationException>(() => Module(m => m.IoGroup("io", c => c.Di("StartButton", "x").Do("RedLamp", "x"))));
+        var keywordConflict = Assert.Throws<InvalidOperationException>(() => Module(m => m.OperationPanelGroup("panel", p => p.Di("EStop").Di("StartButton").Di("RunButton"))));
+        Assert.Contains("'startButton' 已绑定通道 '0'", keywordConflict.Message);
         var unbound = Assert.Throws<InvalidOperationException>(() => Module(m => m.OperationPanelGroup("panel", p => p.Di("StartButton"))));
         Assert.Contains("emergencyStopButton", unbound.Message);
         Assert.Throws<KeyNotFoundException>(() => Module(m => m.IoGroup("io", c => c.Di("Missing"))));

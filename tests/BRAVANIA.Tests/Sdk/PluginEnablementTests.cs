@@ -56,7 +56,7 @@ public sealed class PluginEnablementTests : IDisposable
     }
 
     [Fact]
-    public void ApplyAndPersist_RewritesPluginsJsonBesideMachineConfig_TreatingMalformedAsEmpty()
+    public void ApplyAndPersist_RewritesPluginsJsonBesideMachineConfig_KeepingAMalformedOne()
     {
         var machineConfig = Path.Combine(_root, "machine", "Machine.json");
         var pluginsJson = Path.Combine(_root, "machine", "Plugins.json");
@@ -71,9 +71,8 @@ public sealed class PluginEnablementTests : IDisposable
         Assert.False(written.EnabledById["Plugin.Machine.B2"]);
 
         File.WriteAllText(pluginsJson, "{ not json");
-        MachinePluginEnablementHelper.ApplyAndPersist(machineConfig, plugins, "B2");
-        written = JsonSerializer.Deserialize<PluginEnablementOptions>(File.ReadAllText(pluginsJson))!;
-        Assert.True(written.EnabledById!["Plugin.Machine.B2"]);
+        Assert.Throws<InvalidOperationException>(() => MachinePluginEnablementHelper.ApplyAndPersist(machineConfig, plugins, "B2"));
+        Assert.Equal("{ not json", File.ReadAllText(pluginsJson));
     }
 
     [Fact]

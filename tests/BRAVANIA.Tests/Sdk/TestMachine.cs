@@ -13,7 +13,7 @@ internal sealed class TestMachine : MachineDefinition
     public override IReadOnlyList<DiDef> Di { get; } =
     [
         new(0, "StartButton", "启动按钮"), new(1, "StopButton", "停止按钮"), new(2, "ResetButton", "复位按钮"),
-        new(3, "EStop", "急停按钮"), new(4, "Aux", "备用输入"), new(7, "DoorClosed", "门", SignalPolarity.Normal),
+        new(3, "EStop", "急停按钮"), new(4, "Aux", "备用输入"), new(6, "RunButton", "运行按钮"), new(7, "DoorClosed", "门", SignalPolarity.Normal),
     ];
     public override IReadOnlyList<DoDef> Do { get; } = [new(0, "RedLamp", "红灯"), new(2, "Beacon", "指示")];
     public override IReadOnlyList<AiDef> Ai { get; } = [new(1, "Vacuum", "真空度")];
