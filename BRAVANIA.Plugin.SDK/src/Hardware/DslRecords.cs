@@ -2,6 +2,16 @@ using BRAVANIA.Core.Enums;
 
 namespace BRAVANIA.Plugin.SDK.Hardware;
 
+/// <summary>
+/// Polarity defaults to active-high when not given.
+/// </summary>
+public sealed record DiDef(
+    int Channel,
+    string Key,
+    string Name,
+    SignalPolarity Polarity = SignalPolarity.ActiveHigh
+);
+
 /// <summary>数字输出定义（DSL 传入）</summary>
 public sealed record DoDef(int Channel, string Key, string Name, SignalPolarity Polarity = SignalPolarity.Normal);
 

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using BRAVANIA.Core.Enums;
 using BRAVANIA.Equipment.Config;
 
 namespace BRAVANIA.Plugin.SDK.Hardware;
@@ -391,13 +390,3 @@ public sealed class ComponentDslBuilder
         return $"{kind}_{sanitized}";
     }
 }
-
-/// <summary>
-/// Polarity defaults to active-high when not given.
-/// </summary>
-public sealed record DiDef(
-    int Channel,
-    string Key,
-    string Name,
-    SignalPolarity Polarity = SignalPolarity.ActiveHigh
-);
