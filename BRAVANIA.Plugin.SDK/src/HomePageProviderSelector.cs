@@ -36,13 +36,13 @@ public static class HomePageProviderSelector
 
         // Machine-typed providers for other machine types are left out here, so a generic provider
         // beats a wrong machine's page.
-        var provider1 = providerList
+        var genericProvider = providerList
             .Where(provider => provider is not IMachineWpfHomePageProvider)
             .OrderBy(provider => provider.Priority)
             .FirstOrDefault();
-        if (provider1 != null)
+        if (genericProvider != null)
         {
-            return provider1;
+            return genericProvider;
         }
 
         // Reached only when every provider is machine-typed and none matches, so the

@@ -8,7 +8,7 @@ namespace BRAVANIA.Plugin.SDK;
 /// plugs its editor in here — the tree delegates the "is this my node?" question and the
 /// editor takes over the whole right-hand Properties panel for that node. Implementations
 /// read and write through <see cref="EquipmentNodeContext.Catalog"/>
-/// (<see cref="BRAVANIA.Equipment.Bindings.I_BindCatalog"/>) and must not depend on hardware parsers.
+/// (<see cref="IPlatformBindingCatalog"/>) and must not depend on hardware parsers.
 /// </summary>
 public interface IEquipmentUnitBindingEditorProvider
 {

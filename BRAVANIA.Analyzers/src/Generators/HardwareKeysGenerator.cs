@@ -9,14 +9,13 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.CSharp.Syntax;
 using Microsoft.CodeAnalysis.Text;
-using CSKind = Microsoft.CodeAnalysis.CSharp.SyntaxKind;
 
 namespace BRAVANIA.Analyzers.Generators;
 
 /// <summary>
 /// 硬件 Key 自动生成器。读取 MachineHardwareDefinition 子类中带
 /// [Do]/[Di]/[Ai]/[Ao]/[Axis]/[Tcp] 的 partial 属性，
-/// 一次性产出 C 实现 + C 列表 + Keys 嵌套常量类。
+/// 一次性产出属性实现 + 列表属性 + Keys 嵌套常量类。
 /// </summary>
 [Generator(LanguageNames.CSharp)]
 public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
@@ -24,7 +23,7 @@ public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
     private const string HardwareDefinitionFqn = "BRAVANIA.Plugin.SDK.Hardware.MachineHardwareDefinition";
 
     /// <summary>
-    /// 属性短名 → (枚举名 def|type, C 属性类, C 列表属性名)。
+    /// 属性短名 → (Keys 子类名, Def 记录类, 列表属性名)。
     /// </summary>
     private static readonly Dictionary<string, (string AttrName, string ClassName, string ListName)>
         AttributeMap = new()
@@ -58,7 +57,7 @@ public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
             return false;
 
         // 仅 partial 属性
-        if (!prop.Modifiers.Any(CSKind.PartialKeyword))
+        if (!prop.Modifiers.Any(SyntaxKind.PartialKeyword))
             return false;
 
         if (prop.AttributeLists.Count == 0)
@@ -190,7 +189,7 @@ public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
                 .OrderBy(static g => g.Key)
                 .ToList();
 
-            // ── C 属性实现 ──
+            // ── 属性实现 ──
             foreach (var group in byAttr)
             {
                 sb.Append("    // ── ").Append(group.Key).AppendLine(" 属性实现 ──");
@@ -201,7 +200,7 @@ public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
                 sb.AppendLine();
             }
 
-            // ── C 列表属性 ──
+            // ── 列表属性 ──
             foreach (var group in byAttr)
             {
                 var entry = AttributeMap[group.Key];

@@ -41,12 +41,12 @@ public sealed class RexA004_NoEmptyCatch : DiagnosticAnalyzer
     /// </summary>
     private static void AnalyzeCatch(SyntaxNodeAnalysisContext context)
     {
-        if (context.Node is not CatchClauseSyntax catch_)
+        if (context.Node is not CatchClauseSyntax catchClause)
         {
             return;
         }
 
-        var block = catch_.Block;
+        var block = catchClause.Block;
         if (block is null)
         {
             return;
@@ -60,10 +60,10 @@ public sealed class RexA004_NoEmptyCatch : DiagnosticAnalyzer
 
         // 块为空：检查花括号之间是否有注释 trivia
         // 只在没有任何注释时报警。注释存在则视为故意
-        var leadingTrivia = block.OpenBraceToken.TrailingTrivia
+        var innerTrivia = block.OpenBraceToken.TrailingTrivia
             .AddRange(block.CloseBraceToken.LeadingTrivia);
 
-        foreach (var trivia in leadingTrivia)
+        foreach (var trivia in innerTrivia)
         {
             var kind = trivia.Kind();
             // Comment text is not inspected, so any comment of any of these kinds counts as a
@@ -79,6 +79,6 @@ public sealed class RexA004_NoEmptyCatch : DiagnosticAnalyzer
 
         // The diagnostic is placed on the catch keyword so it stays short even when the
         // declaration is long.
-        context.ReportDiagnostic(Diagnostic.Create(Rule, catch_.CatchKeyword.GetLocation()));
+        context.ReportDiagnostic(Diagnostic.Create(Rule, catchClause.CatchKeyword.GetLocation()));
     }
 }

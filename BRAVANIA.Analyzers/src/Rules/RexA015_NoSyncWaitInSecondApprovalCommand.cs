@@ -77,9 +77,9 @@ public sealed partial class RexA015_NoSyncWaitInSecondApprovalCommand : Diagnost
             // check. A GetResult call not preceded by GetAwaiter() is not reported.
             if (memberName == "GetResult")
             {
-                if (memberAccess.Expression is InvocationExpressionSyntax inv
-                    && inv.Expression is MemberAccessExpressionSyntax prevMA
-                    && prevMA.Name.Identifier.ValueText == "GetAwaiter")
+                if (memberAccess.Expression is InvocationExpressionSyntax innerInvocation
+                    && innerInvocation.Expression is MemberAccessExpressionSyntax innerMember
+                    && innerMember.Name.Identifier.ValueText == "GetAwaiter")
                 {
                     violation = ".GetAwaiter().GetResult()";
                 }

@@ -1,6 +1,6 @@
 namespace BRAVANIA.Plugin.SDK.ConfigCenter;
 
-/// <summary>How does the card get its content: SPA C sections (hardware / system-setting) or a navigation-view page.</summary>
+/// <summary>How does the card get its content: SPA sections (hardware / system-setting) or a navigation-view page.</summary>
 public enum ConfigPageTargetKind
 {
     /// <summary>

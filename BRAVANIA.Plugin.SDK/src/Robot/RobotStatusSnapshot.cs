@@ -1,7 +1,7 @@
 namespace BRAVANIA.Plugin.SDK.Robot;
 
 /// <summary>
-/// 机械臂运行状态快照（不可变데이터）。
+/// 机械臂运行状态快照（不可变数据）。
 /// </summary>
 public sealed record RobotStatusSnapshot(
     bool IsConnected,
