@@ -272,8 +272,7 @@ public sealed partial class HardwareKeysGenerator : IIncrementalGenerator
         var cur = symbol?.BaseType;
         while (cur is not null)
         {
-            var fqn = cur.ToDisplayString();
-            if (fqn == baseFqn) return true;
+            if (cur.ToDisplayString() == baseFqn) return true;
             cur = cur.BaseType;
         }
         return false;

@@ -113,8 +113,7 @@ public sealed partial class RexA014_PermissionCodeMustBeConstant : DiagnosticAna
         {
             // ValueText is the unescaped value, so the message shows Motion.Home rather than the
             // quoted source text.
-            string literalValue = literal.Token.ValueText;
-            context.ReportDiagnostic(Diagnostic.Create(Rule, literal.GetLocation(), literalValue));
+            context.ReportDiagnostic(Diagnostic.Create(Rule, literal.GetLocation(), literal.Token.ValueText));
         }
     }
 

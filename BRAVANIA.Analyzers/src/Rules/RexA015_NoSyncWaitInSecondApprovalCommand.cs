@@ -64,7 +64,7 @@ public sealed partial class RexA015_NoSyncWaitInSecondApprovalCommand : Diagnost
 
         // A method has either a block body or an expression body, and the check above ensures one
         // exists.
-        var bodyOrExpression = (SyntaxNode?)method.Body ?? (SyntaxNode?)method.ExpressionBody!;
+        var bodyOrExpression = (SyntaxNode?)method.Body ?? method.ExpressionBody!;
 
         // DescendantNodes also enters lambdas and local functions, so waits inside them are
         // reported too.

@@ -79,8 +79,7 @@ public sealed class RexA027_FlowViewModelNoBrush : DiagnosticAnalyzer
         // "System.Windows.Media.Brush" is reported once, not once per segment.
         if (!IsForbiddenType(type)) return;
 
-        var location = node.GetLocation();
-        context.ReportDiagnostic(Diagnostic.Create(Rule, location));
+        context.ReportDiagnostic(Diagnostic.Create(Rule, node.GetLocation()));
     }
 
     /// <summary>

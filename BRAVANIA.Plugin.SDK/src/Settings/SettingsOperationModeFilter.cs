@@ -13,5 +13,5 @@ public static class SettingsOperationModeFilter
     /// <param name="currentMode">当前操作员级别</param>
     /// <param name="minOperationMode">视图要求的最低操作员级别</param>
     public static bool IsVisible(OperationMode currentMode, OperationMode minOperationMode)
-        => (int)currentMode >= (int)minOperationMode;
+        => currentMode >= minOperationMode;
 }

@@ -35,8 +35,7 @@ internal static class RegistrationEmitter
 
             for (var i = 0; i < ordered.Count; i++)
             {
-                var reg = ordered[i];
-                EmitRegistration(sb, reg);
+                EmitRegistration(sb, ordered[i]);
                 if (i < ordered.Count - 1)
                     sb.AppendLine();
             }
