@@ -1,7 +1,7 @@
 namespace BRAVANIA.Plugin.SDK;
 
 /// <summary>
-/// The fixed plugin dependency axis (Product safety plan P1-3, finding #15) —
+/// The fixed plugin dependency axis —
 /// the SINGLE source of truth for the weakest-to-strongest topological load
 /// order. <c>LoadOrder</c> is the index on this axis, NOT a magic number:
 /// anchored points live here, everything else sits in the GAP between two

@@ -13,7 +13,7 @@ namespace BRAVANIA.Analyzers.Rules;
 /// 这些同步等待方式会造成 UI 线程死锁（WPF Dispatcher.Invoke 阻塞）和
 /// 线程池饥饿（Thread.Sleep 阻塞),违反 CLAUDE.md「WPF 防止阻塞 UI 线程」。
 ///
-/// 评审报告 2026-05-03 标记为 P0-1 跨 Sprint 任务：
+/// 评审报告（2026-05-03）：
 /// 全项目 27 处违规集中于通讯（TorqueController）/ 安全（RobotController Stop）/
 /// 告警（NotificationService）等关键路径。
 ///

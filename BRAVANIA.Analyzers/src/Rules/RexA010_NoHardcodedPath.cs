@@ -10,7 +10,7 @@ namespace BRAVANIA.Analyzers.Rules;
 /// <summary>
 /// RexA010：禁止字符串字面量为 Windows 绝对路径（"X:\..."）。
 ///
-/// 动机（评审报告 P1-4，2026-05-03）：
+/// 动机（评审报告，2026-05-03）：
 /// EmergencyStopReasonDeviceStore.cs:18 等多处硬编码了 @"D:\DevConfig"，
 /// 在客户机上路径不存在 → 启动崩溃。应通过配置解析路径。
 ///

@@ -13,7 +13,7 @@ namespace BRAVANIA.Analyzers.Rules;
 /// 评审报告发现项目内 380 处 <c>catch (Exception)</c>，约 70% 为
 /// "记录日志后继续"模式，无恢复路径，属于"反模式捕获"。
 ///
-/// 动机（高层审计 D3 + 评审 P2-3）：
+/// 动机（高层审计 + 评审）：
 /// 裸 catch (Exception) 会掩盖真实故障（OOM / SerialPort 死锁 / TCP 重连失败 / NullRef）；
 /// 工控软件要在故障时可恢复-可分类-可诊断，笼统捕获做不到。
 ///

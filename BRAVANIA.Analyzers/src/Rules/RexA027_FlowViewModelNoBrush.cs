@@ -15,7 +15,7 @@ namespace BRAVANIA.Analyzers.Rules;
 ///      （字段、属性、局部变量、参数、泛型类型参数均计入）；
 ///   ② 继承自上述类型（任何派生类都视作 Brush，例如 <c>LinearGradientBrush</c>）。
 ///
-/// Sprint 2 结果：22 个节点样式从 *BrushColor 改为 *BrushKey 字符串属性
+/// 22 个节点样式已从 *BrushColor 改为 *BrushKey 字符串属性
 /// + SemanticKeyToBrushConverter 解析，VM 不再持有任何 WPF 颜色类型。
 /// 本规则用于阻止回归。
 ///

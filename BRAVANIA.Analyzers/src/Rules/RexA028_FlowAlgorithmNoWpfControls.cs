@@ -21,11 +21,11 @@ namespace BRAVANIA.Analyzers.Rules;
 ///   - System.Windows 下的几何结构体 Point / Rect / Size / Vector / Thickness 等
 ///   - 任意 System.* / Plugin.SDK.* 类型
 ///
-/// Sprint 3 结果：Algorithms/ 下 6 个抽离文件已验证零 WPF 渲染依赖，
+/// Algorithms/ 下 6 个抽离文件已验证零 WPF 渲染依赖，
 ///   为后续 STA 静态单测扫清最后障碍。本规则用于阻止回归
 ///   —— 一旦有人为 Algorithms 加入 Brush 用法，VM/算法无法脱离 WPF 环境单测。
 ///
-/// 等级：Warning —— 直接破坏 Sprint 3「单测友好」目标。
+/// 等级：Warning —— 直接破坏「单测友好」目标。
 /// </summary>
 [DiagnosticAnalyzer(LanguageNames.CSharp)]
 public sealed class RexA028_FlowAlgorithmNoWpfControls : DiagnosticAnalyzer

@@ -17,11 +17,11 @@ namespace BRAVANIA.Analyzers.Rules;
 ///       ② 把命令/状态订阅迁入 ViewModel；
 ///       ③ 把纯动画/样式切换下沉到 VisualStateManager。
 ///
-/// Sprint 4 结果：3 个代码最多的 View（FlowEditorView 607 行 / FlowNodeView 488 行 /
+/// 3 个代码最多的 View（FlowEditorView 607 行 / FlowNodeView 488 行 /
 /// FlowPortView 406 行）已经迁移至各自 *.Behaviors.cs partial 并通过 Behavior 类绑定，
 /// 剩余 14 个 View 也全部 ≤ 100 行，本规则用于防回归。
 ///
-/// 等级：Info —— Sprint 5 计划内观察期，避免阻塞存量；
+/// 等级：Info —— 观察期内避免阻塞存量；
 /// 6 周后视不通过率升级到 Warning 或 Error。
 /// </summary>
 [DiagnosticAnalyzer(LanguageNames.CSharp)]

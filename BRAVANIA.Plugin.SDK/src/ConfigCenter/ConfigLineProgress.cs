@@ -4,7 +4,7 @@ namespace BRAVANIA.Plugin.SDK.ConfigCenter;
 /// One-line configuration progress for a directory (or the single step when
 /// <see cref="Total"/> is 1): how many steps are Ready / NotConfigured /
 /// Issues + the rolled-up state. This is the single data source for the
-/// page KPI strip AND the tree dots (Product safety plan P0-4: counting
+/// page KPI strip AND the tree dots (counting
 /// must never be computed twice or we get "tree says 2 done / page says
 /// 1 done" again).
 /// </summary>

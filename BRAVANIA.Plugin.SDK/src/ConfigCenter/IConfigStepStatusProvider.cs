@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace BRAVANIA.Plugin.SDK.ConfigCenter;
 
 /// <summary>
-/// Optional step-statuses contract — additive, no breakage (Product safety plan P0-2).
+/// Optional step-statuses contract — additive, no breakage.
 /// A plugin that gathers many sub-step statuses in one place (e.g. Comm's per-channel
 /// scan) implements this on its home-page provider so the directory's
 /// Aggregate(step + substeps) entry can read each <c>comm.{id}</c> status

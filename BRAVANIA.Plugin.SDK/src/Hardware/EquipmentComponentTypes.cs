@@ -28,8 +28,7 @@ public static class EquipmentComponentTypes
     /// IsVacuum inbound subscription (read the platform's singleton vacuum
     /// model via ModelKey="Vacuum"). Provided by Process. Independent of
     /// <c>VacuumGaugeManual</c> (Hardware's hand-written gauge driver) so
-    /// the two slices can coexist during migration — see Stage 3b Phase
-    /// 2.5/2.6.
+    /// the two slices can coexist during migration.
     /// </summary>
     public const string VacuumGroup = "VacuumGroup";
 
@@ -40,7 +39,7 @@ public static class EquipmentComponentTypes
     /// them via SignalTowerSe (equipment-first). Provided by Process.
     /// Lets each equipment show its own DI on/off flip the same light
     /// the Process plugin's system-global slave controller writes — same
-    /// pattern as VacuumGroup. Stage 3b Phase 2.7.
+    /// pattern as VacuumGroup.
     /// </summary>
     public const string SignalTowerGroup = "SignalTowerGroup";
 
@@ -56,7 +55,7 @@ public static class EquipmentComponentTypes
     /// </summary>
     public const string OperationPanelGroup = "OperationPanelGroup";
 
-    // ---------- Step 10: equipment template library ----------
+    // ---------- equipment template library ----------
     // The four equipment-crowneck widgets move out of platform.Hardware into
     // the Optics plugin. Each now owns its own [Export(typeof(
     // IComponentView))] class with ComponentType = this key. The xml writes
@@ -66,7 +65,7 @@ public static class EquipmentComponentTypes
     /// <summary>Analog vacuum gauge — legacy name, kept for existing machine.config files.</summary>
     public const string AnalogVacuumGauge = "AnalogVacuumGauge";
 
-    /// <summary>Step 11: generic language-valid flow-meter read-only component.</summary>
+    /// <summary>Generic language-valid flow-meter read-only component.</summary>
     public const string AnalogFlowMeter = "AnalogFlowMeter";
 
     /// <summary>Analog mass flow controller — has SetPoint + ApproachTolerance writeback settings.</summary>
@@ -81,9 +80,9 @@ public static class EquipmentComponentTypes
     /// <summary>RF generator + bias source pair — joint card with on/off + power writeback.</summary>
     public const string PlasmaPowerGroup = "PlasmaPowerGroup";
 
-    /// <summary>Step 12: single-coil generic valve (Hardware promoted from SampleStage).</summary>
+    /// <summary>Single-coil generic valve (Hardware promoted from SampleStage).</summary>
     public const string SingleSolenoidValve = "SingleSolenoidValve";
 
-    /// <summary>Step 12: dual-coil generic valve (Hardware promoted from SampleStage).</summary>
+    /// <summary>Dual-coil generic valve (Hardware promoted from SampleStage).</summary>
     public const string DoubleSolenoidValve = "DoubleSolenoidValve";
 }

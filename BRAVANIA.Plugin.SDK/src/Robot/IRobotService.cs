@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace BRAVANIA.Plugin.SDK.Robot;
 
 /// <summary>
-/// 机器人运行时服务（Product safety plan P0-2, finding #13）。
+/// 机器人运行时服务。
 /// 把机器人连接、运动、抓放、回原点与状态查询收口到可注入的服务契约后面；
 /// 每个操作都携带 <see cref="RobotExecutionMode"/>。
 /// </summary>
